@@ -123,6 +123,7 @@ public class PrineVik
 	/// </summary>
 	[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 	public delegate void MyDelegate(string str);
+	private static MyDelegate debugLogDelegate;
 
 	[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 	public delegate void MatchingResultDelegate(int result);
@@ -227,7 +228,9 @@ public class PrineVik
             {
                 // Only the editor path casts to PrineVikDefaultHelper, so the cast matches the
                 // helper chosen in the constructor for non-mobile platforms.
-                IntPtr delForPointer = Marshal.GetFunctionPointerForDelegate(new MyDelegate(CallBackFunction));
+                // Kept in a static field: the native side calls the pointer long after init returns.
+                debugLogDelegate = new MyDelegate(CallBackFunction);
+                IntPtr delForPointer = Marshal.GetFunctionPointerForDelegate(debugLogDelegate);
                 ((PrineVikDefaultHelper)this.helper).SetDebugLog(delForPointer);
             }
 
@@ -452,8 +455,7 @@ public class PrineVik
             var width = externalTexture.width;
             var height = externalTexture.height;
             // The native side writes a comma-separated list of matched target names into this
-            // buffer; the decoded string keeps any trailing zero bytes, so the names are trimmed
-            // before comparison.
+            // buffer; Trim() keeps zero bytes, so the unused tail is cut off after decoding.
             var stringBuilder = new byte[1024];
 
 
@@ -469,7 +471,7 @@ public class PrineVik
                     backGround.GetComponent<Renderer>().material.mainTexture = bgTexture1;
                     pixelsHandle.Free();
                 }
-            string resultString = Encoding.UTF8.GetString(stringBuilder);
+            string resultString = Encoding.UTF8.GetString(stringBuilder).TrimEnd('\0');
             string[] splitStr = resultString.Split(',');
 
             // Index -1 means no camera pose this frame, so the background is hidden. The other

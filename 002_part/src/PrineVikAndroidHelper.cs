@@ -8,7 +8,13 @@ using UnityEngine;
 public class PrineVikAndroidHelper : PrineVikDefaultHelper
 {
     public PrineVikAndroidHelper()
-    { }
+    {
+        // Native messages come back through the Java engine to PrineVikBase.NativeMessage.
+        using (AndroidJavaClass engine = new AndroidJavaClass("cn.prinevik.engine.PrineVikEngine"))
+        {
+            engine.CallStatic("setCallBack", new PrineVikCallBack());
+        }
+    }
 
     [DllImport("PrineVik-Plugin")]
     private static extern void _videoSetVideoURL(string path);
