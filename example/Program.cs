@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-static class Program
+public static class Program
 {
     static GameObject root;
 
@@ -35,7 +35,8 @@ static class Program
         return go;
     }
 
-    static void BuildScene(string[] args)
+    // Also used by the tests: the scene, with PrineVikBase fields set from field=value arguments.
+    public static void BuildScene(params string[] args)
     {
         root = new GameObject("Scene");
         root.SetActive(false);
@@ -126,7 +127,7 @@ static class Program
         root.SetActive(true);
     }
 
-    static GameObject Find(string name)
+    public static GameObject Find(string name)
     {
         Transform t = root.GetComponentsInChildren<Transform>(true).FirstOrDefault(c => c.name == name);
         return t != null ? t.gameObject : GameObject.Find(name);
