@@ -59,8 +59,8 @@ public static class Program
         string[] wheelNames = { "wheel_lf", "wheel_rf", "wheel_lb", "wheel_rb" };
         for (int i = 0; i < 4; i++)
         {
-            wheels[i] = Part(wheelNames[i], PrimitiveType.Cylinder, car.transform, new Vector3(i < 2 ? 0.17f : -0.17f, 0.05f, i % 2 == 0 ? 0.13f : -0.13f), new Vector3(0.1f, 0.025f, 0.1f));
-            wheels[i].transform.localEulerAngles = new Vector3(90, 0, 0);
+            // A wheel rolls about its local z, its axle.
+            wheels[i] = Part(wheelNames[i], PrimitiveType.Cube, car.transform, new Vector3(i < 2 ? 0.17f : -0.17f, 0.05f, i % 2 == 0 ? 0.13f : -0.13f), new Vector3(0.1f, 0.1f, 0.025f));
         }
         GameObject doorLF = Part("door_lf", PrimitiveType.Cube, car.transform, new Vector3(0.07f, 0.12f, 0.145f), new Vector3(0.12f, 0.08f, 0.04f));
         GameObject doorRF = Part("door_rf", PrimitiveType.Cube, car.transform, new Vector3(0.07f, 0.12f, -0.145f), new Vector3(0.12f, 0.08f, 0.04f));

@@ -185,7 +185,7 @@ int _hasNetworkConnection(void)
 void _unloadResource(void)
 {
     n_targets = 0;
-    capturing = cam_open = 0;
+    capturing = cam_open = use_cloud = 0;
     plugin_log("resources unloaded");
 }
 
