@@ -29,7 +29,6 @@ namespace UnityEngine
             return type.GetMethods().First(m => m.Name == methodName && m.GetParameters().Length == args.Length).Invoke(target, args);
         }
 
-        public void Call(string methodName, params object[] args) => Run(obj, methodName, args);
         public void CallStatic(string methodName, params object[] args) => Run(null, methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) => (T)Run(null, methodName, args);
         public void Dispose() { }

@@ -12,9 +12,9 @@ using SkiaSharp;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+    public enum FilterMode { Bilinear }
+    public enum TextureWrapMode { Clamp }
+    public enum RuntimePlatform { IPhonePlayer, Android, LinuxEditor }
 
     public class Texture : Object
     {
@@ -24,8 +24,8 @@ namespace UnityEngine
 
         public int width { get; internal set; }
         public int height { get; internal set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
+        public FilterMode filterMode;
+        public TextureWrapMode wrapMode;
 
         // Rows run from the bottom up, as in Unity; allocated on first use.
         internal Color32[] pixels
@@ -177,9 +177,8 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class Shader : Object
@@ -402,7 +401,7 @@ namespace UnityEngine
     public static class GUI
     {
         public static GUISkin skin { get; } = new GUISkin();
-        public static Color color { get; set; } = Color.white;
+        public static Color color;
 
         // GUI y runs down from the top of the screen.
         public static bool Button(Rect position, string text)
@@ -428,5 +427,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On }
+    public enum ShadowCastingMode { }
 }

@@ -10,8 +10,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-    public enum PrimitiveType { Sphere, Cylinder, Cube, Plane, Quad }
+    public enum Space { Self }
+    public enum PrimitiveType { Cube, Plane, Quad }
     public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public class HideInInspector : Attribute { }
@@ -108,11 +108,9 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => gameObject.GetComponentsInChildren(type, includeInactive);
     }
 
     public class Behaviour : Component
@@ -160,8 +158,6 @@ namespace UnityEngine
         internal static List<GameObject> all = new List<GameObject>();
         internal List<Component> comps = new List<Component>();
         internal bool isAsset;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -255,7 +251,7 @@ namespace UnityEngine
         {
             var g = new GameObject(type.ToString());
             Vector3 size = type == PrimitiveType.Plane ? new Vector3(10, 0, 10) : type == PrimitiveType.Quad ? new Vector3(1, 1, 0)
-                : type == PrimitiveType.Cylinder ? new Vector3(1, 2, 1) : Vector3.one;
+                : Vector3.one;
             MeshRenderer r = g.AddComponent<MeshRenderer>();
             r.mesh = size;
             r.sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
@@ -282,12 +278,9 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position { get => p ? p.TransformPoint(lp) : lp; set => lp = p ? p.InverseTransformPoint(value) : value; }
         public Quaternion rotation { get => p ? p.rotation * lr : lr; set => lr = p ? Quaternion.Inverse(p.rotation) * value : value; }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles { set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => p ? Vector3.Scale(p.lossyScale, ls) : ls;
-        public Matrix4x4 localToWorldMatrix => p ? p.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls) : Matrix4x4.TRS(lp, lr, ls);
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
         public Transform parent { get => p; set => SetParent(value); }
-        public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
         public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 
@@ -321,23 +314,15 @@ namespace UnityEngine
             return Div(Quaternion.Inverse(lr) * (v - lp), ls);
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        public void Rotate(Vector3 eulers)
         {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                lr = lr * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
+            lr = lr * Quaternion.Euler(eulers);
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
 
         // In Self space the move follows the object's axes, not its scale.
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * translation : translation;
+        public void Translate(Vector3 translation, Space relativeTo = Space.Self) => position += rotation * translation;
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -391,7 +376,6 @@ namespace UnityEngine
                 }
                 return sharedMaterial;
             }
-            set { own = sharedMaterial = value; }
         }
 
         public Bounds bounds => transform.Box(Vector3.zero, mesh);
@@ -416,14 +400,13 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public float distance;
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            RaycastHit[] h = Hits(ray, maxDistance);
+            RaycastHit[] h = Hits(ray, float.PositiveInfinity);
             hitInfo = h.FirstOrDefault();
             return h.Length > 0;
         }
@@ -541,7 +524,7 @@ namespace UnityEngine
         static int tick;
 
         // Finger i is at fingers[i] on the next frame: Began if it was up, Moved if it moved, else Stationary; it stays down.
-        public static void SetTouches(params Vector2[] fingers) => next = fingers;
+        public static void SetTouches(Vector2[] fingers) => next = fingers;
 
         // On the next frame every finger that is down ends at its last position.
         public static void Release() => next = new Vector2[0];
