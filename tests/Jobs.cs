@@ -1,5 +1,7 @@
 // One short test for each job of DESIGN.md, through the example's scene.
 using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
 using UnityEngine;
 using Xunit;
 
@@ -221,7 +223,7 @@ public class Jobs : Scene
         AR.startProfile();
         AR.stopProfile();
         Assert.Equal(3, Count("PrineVik-Plugin:reset") + Count("PrineVik-Plugin:profile st"));
-        AR.checkNet();
+        Assert.Equal(NetworkInterface.GetAllNetworkInterfaces().Any(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback), AR.checkNet());
         AR.removeTarget(Url("card.png"));
         Assert.False(Find("CarTarget"));
         Assert.Equal(1, Count("PrineVik-Plugin:target removed: " + Url("card.png")));
