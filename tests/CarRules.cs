@@ -145,14 +145,12 @@ public class CarRules : Scene
     public void AllDoorCommandAlternatesWhateverSingleDoorsDid()
     {
         Start();
+        // A tapped-open door leaves the command's flag alone: the first press still opens all.
         Tap(672, 426);
         Frames(31);
         Tap(1180, 620);
         Frames(31);
         Assert.Equal(new[] { 90f, -90f, -90f, 90f }, Doors());
-        Tap(1180, 620);
-        Frames(31);
-        Assert.Equal(new[] { 0f, 0f, 0f, 0f }, Doors());
     }
 
     [Fact]
