@@ -17,7 +17,7 @@
 
 static void (*debug_log)(const char*);
 static void (*java_cb)(int, const char*);
-static int cam_open, capturing, landscape = 1, marker_type, ext_tracking, track_max, match_level, last_tracked;
+static int cam_open, capturing, landscape = 1, marker_type, last_tracked;
 static char targets[MAX_TARGETS][NAME_LEN];
 static int n_targets;
 static int use_cloud;
@@ -139,15 +139,12 @@ void _setCallBack(void (*fn)(int, const char*)) { java_cb = fn; }
 
 void _setShapeMatchLevel(int level)
 {
-    match_level = level;
     plugin_log("shape match level %d", level);
 }
 
 void _initEngine(int markerType, int extensionTracking, int trackMax)
 {
     marker_type = markerType;
-    ext_tracking = extensionTracking;
-    track_max = trackMax;
     plugin_log("init: marker type %d, extension tracking %d, track max %d", markerType, extensionTracking, trackMax);
 }
 
@@ -268,7 +265,7 @@ void _setUser(const char* accessKey, const char* secretKey, int useCloud)
     plugin_log("user: access key %s, cloud %s", access_key, use_cloud ? "on" : "off");
 }
 
-void _enabledExtensionTracking(int use) { ext_tracking = use; }
+void _enabledExtensionTracking(int use) { plugin_log("extension tracking %d", use); }
 
 void _addImageTarget(const char* url, const unsigned char* data, int width, int height)
 {
