@@ -37,7 +37,7 @@ public class CarRules : Scene
         Touch(200, 200);
         Touch(100, 200);
         Frames(120);
-        Near(36 * 0.03f, Step());
+        Near(36 * Time.deltaTime, Step());
         Release();
         float[] steps = Enumerable.Range(0, 40).Select(i => Step()).ToArray();
         Assert.All(steps, s => Assert.True(s >= 0));

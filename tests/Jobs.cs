@@ -30,8 +30,11 @@ public class Jobs : Scene
         Near(0.1f, car.position.y);
         Touch(500, 360, 700, 360);
         Touch(450, 360, 750, 360);
-        Release();
         Near(Vector3.one * 1.01f, car.localScale);
+        // A spread held over frames adds each frame's own change: 20 pixels at 0.001 above scale 1.
+        Touch(440, 360, 760, 360);
+        Release();
+        Near(Vector3.one * 1.03f, car.localScale);
     }
 
     [Fact]
@@ -57,7 +60,10 @@ public class Jobs : Scene
         Frames(31);
         Assert.Equal(new[] { 90f, -90f, -90f, 90f }, Doors());
         Tap(1180, 620);
-        Frames(31);
+        Frames(14);
+        // Half way: the doors open to -90 (read back as 270) turn back the short way.
+        Assert.Equal(new[] { 45f, -45f, -45f, 45f }, Doors());
+        Frames(17);
         Assert.Equal(new[] { 0f, 0f, 0f, 0f }, Doors());
     }
 
@@ -82,6 +88,19 @@ public class Jobs : Scene
         Tap(608, 294);
         Frames(31);
         Assert.Equal(new[] { 90f, -90f, -90f, 90f }, Doors());
+        // Opened by the door button, a door closes on the first tap; reopened while closing, it turns
+        // back the short way.
+        Start();
+        Tap(1180, 620);
+        Frames(31);
+        Tap(672, 426);
+        Tap(672, 294);
+        Frames(14);
+        Tap(672, 294);
+        Frames(14);
+        Assert.InRange(Yaw("door_rf"), -90f, -45f);
+        Frames(31);
+        Assert.Equal(new[] { 0f, -90f, -90f, 90f }, Doors());
     }
 
     [Fact]
@@ -181,6 +200,13 @@ public class Jobs : Scene
         Assert.Equal(Path.Combine(Application.persistentDataPath, "DCIM"), Path.GetDirectoryName(file));
         Assert.StartsWith("recording: 7 frames, 1280x720 at 30 fps", File.ReadAllText(file));
         File.Delete(file);
+        // Quitting while recording finishes the file.
+        Tap(48, 46);
+        PlayerLoop.Quit();
+        Assert.Equal(2, Count("event SUCCESS ARCamera "));
+        file = Last("event SUCCESS ARCamera ");
+        Assert.StartsWith("recording: 1 frames", File.ReadAllText(file));
+        File.Delete(file);
     }
 
     [Fact]
@@ -218,7 +244,8 @@ public class Jobs : Scene
         Assert.Equal(1, added);
         PrineVik.CameraImage image = AR.GetCameraImage();
         Assert.Equal((800, 480, 3200), (image.width, image.height, image.stride));
-        Assert.Null(image.pixel);
+        Assert.Equal(800 * 480 * 4, image.pixel.Length);
+        Assert.NotEqual(0, image.pixel[0]);
         AR.reset();
         AR.startProfile();
         AR.stopProfile();

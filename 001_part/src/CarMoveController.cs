@@ -38,9 +38,8 @@ public class CarMoveController: MonoBehaviour, IDragHandler, IPointerDownHandler
     void Update () {
         if(car != null)
         {
-            // Every frame uses this fixed 0.03 s step, not Time.deltaTime, so distance per second
-            // follows the frame rate.
-            float timeDelta = 0.03f;
+            // The frame's real time step, so speed per second does not follow the frame rate.
+            float timeDelta = Time.deltaTime;
             float dist = this.getDistance(timeDelta);
             if(dist != 0)
             {
@@ -99,8 +98,7 @@ public class CarMoveController: MonoBehaviour, IDragHandler, IPointerDownHandler
         this.transform.localPosition = new Vector3(0, 0, 0);
         isDraging = false;
         this.force = 0;
-        // After release the braking rate equals the release speed. From 20, it loses 0.6 per frame
-        // and stops after about 34 frames.
+        // After release the braking rate equals the release speed, so the car stops after about 1 s.
         this.accelerate = 0 - this.velocity * 1;
         this.wheelSteeringRotation (0f);
         Debug.Log ("OnPointerUp force " + force);

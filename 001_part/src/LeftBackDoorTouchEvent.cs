@@ -12,7 +12,7 @@ public class LeftBackDoorTouchEvent : MonoBehaviour,IPointerDownHandler,IPointer
     private bool isSingleTap;
 
     /// <summary>
-    /// Changes only on a tap here; all-door commands leave it untouched.
+    /// Set by openDoor and closeDoor, so taps and all-door commands keep it in step.
     /// </summary>
     public bool isOpen;
     
@@ -26,14 +26,17 @@ public class LeftBackDoorTouchEvent : MonoBehaviour,IPointerDownHandler,IPointer
     }
 
     public void openDoor(){
-        // Rotates to -90° about local Y over 1 s.
-        transform.DOLocalRotate(new Vector3(0,-90,0),1,RotateMode.FastBeyond360);
+        isOpen = true;
+        // Rotates to -90° about local Y over 1 s, the short way from wherever a closing left it.
+        transform.DOLocalRotate(new Vector3(0,-90,0),1,RotateMode.Fast);
     }
 
     public void closeDoor(){
+        isOpen = false;
         // Stops any running open tween so it cannot fight the close.
         transform.DOKill ();
-        transform.DOLocalRotate (new Vector3 (0, 0, 0), 1, RotateMode.FastBeyond360);
+        // The open door reads back as 270°, so only the short way turns it back by 90°.
+        transform.DOLocalRotate (new Vector3 (0, 0, 0), 1, RotateMode.Fast);
     }
 
     public void OnPointerDown(PointerEventData eventData)  

@@ -11,7 +11,7 @@ public class LeftDoorTouchEnevt : MonoBehaviour,IPointerDownHandler,IPointerUpHa
     private bool isSingleTap;
 
     /// <summary>
-    /// Only a tap flips this; SendMessage commands do not.
+    /// openDoor and closeDoor set this, whether called by a tap or by SendMessage.
     /// </summary>
     public bool isOpen;
     
@@ -24,11 +24,13 @@ public class LeftDoorTouchEnevt : MonoBehaviour,IPointerDownHandler,IPointerUpHa
     }
 
     public void openDoor(){
+        isOpen = true;
         // Swings to +90° about local Y over 1 s.
         transform.DOLocalRotate(new Vector3(0,90,0),1,RotateMode.FastBeyond360);
     }
 
     public void closeDoor(){
+        isOpen = false;
         // Cancels an unfinished opening before closing.
         transform.DOKill ();
         transform.DOLocalRotate (new Vector3 (0, 0, 0), 1, RotateMode.FastBeyond360);

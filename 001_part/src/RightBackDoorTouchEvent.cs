@@ -11,7 +11,7 @@ public class RightBackDoorTouchEvent : MonoBehaviour,IPointerDownHandler,IPointe
     private bool isSingleTap;
 
     /// <summary>
-    /// Flipped only by a tap; all-door commands keep it as is.
+    /// Kept by openDoor and closeDoor, so it follows taps and all-door commands alike.
     /// </summary>
     public bool isOpen;
     
@@ -24,11 +24,13 @@ public class RightBackDoorTouchEvent : MonoBehaviour,IPointerDownHandler,IPointe
     }
 
     public void openDoor(){
+        isOpen = true;
         // Opens to +90° about local Y in 1 s.
         transform.DOLocalRotate(new Vector3(0,90,0),1,RotateMode.FastBeyond360);
     }
 
     public void closeDoor(){
+        isOpen = false;
         // Kills the open tween first so both tweens don't drive the rotation.
         transform.DOKill ();
         transform.DOLocalRotate (new Vector3 (0, 0, 0), 1, RotateMode.FastBeyond360);

@@ -11,7 +11,7 @@ public class RightDoorTouchEvent : MonoBehaviour ,IPointerDownHandler,IPointerUp
     private bool isSingleTap;
 
     /// <summary>
-    /// Tracks taps only; SendMessage open and close leave it unchanged.
+    /// Follows the door: SendMessage open and close set it as taps do.
     /// </summary>
     public bool isOpen;
 
@@ -24,14 +24,17 @@ public class RightDoorTouchEvent : MonoBehaviour ,IPointerDownHandler,IPointerUp
     }
 
     public void openDoor(){
-        // Opens to -90° about local Y in 1 s.
-        transform.DOLocalRotate(new Vector3(0,-90,0),1,RotateMode.FastBeyond360);
+        isOpen = true;
+        // Opens to -90° about local Y in 1 s, the short way from a half-closed door too.
+        transform.DOLocalRotate(new Vector3(0,-90,0),1,RotateMode.Fast);
     }
 
     public void closeDoor(){
+        isOpen = false;
         // Stops an opening in progress before turning back.
         transform.DOKill ();
-        transform.DOLocalRotate (new Vector3 (0, 0, 0), 1, RotateMode.FastBeyond360);
+        // The open door reads back as 270°, so only the short way turns it back by 90°.
+        transform.DOLocalRotate (new Vector3 (0, 0, 0), 1, RotateMode.Fast);
     }
 
     public void OnPointerDown(PointerEventData eventData) 

@@ -68,9 +68,9 @@ public class ScreenTouchController : MonoBehaviour {
                     factor = 0.0001f;
                 }
                 float distance = Vector2.Distance(Input.GetTouch(0).position,Input.GetTouch (1).position);
-                // This is measured from the gesture's starting distance, so a held spread adds
-                // again every frame it moves.
+                // Measured from the last frame's distance, so each frame adds only its own change.
                 float pinch = distance - pinchDistance ;
+                pinchDistance = distance;
                 ctr.localScale = ctr.localScale + new Vector3(pinch * factor,pinch * factor,pinch * factor);
                 
                 // Clamped to 0.1–100, judged by x and applied to all three axes.

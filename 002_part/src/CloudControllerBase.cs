@@ -204,6 +204,7 @@ public class CloudControllerBase : PrineVikEventBehaviour
                 DispatchEvent(PrineVikEvent.COMPLETE, myBundle);
             }
         }
+        bundle.Dispose();
     }
 
 }

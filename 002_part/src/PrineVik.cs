@@ -60,8 +60,7 @@ public class PrineVik
         public byte[]      pixel;
     }
     /// <summary>
-    /// Returned by GetCameraImage; pixel is never allocated here, so the helper receives whatever
-    /// array is already stored.
+    /// Returned by GetCameraImage; pixel is allocated there on the first call, once the size is known.
     /// </summary>
     private CameraImage cameraImage;
     private bool isFrontCamera;
@@ -907,7 +906,12 @@ public class PrineVik
     public CameraImage GetCameraImage()
         {
             // Fills the stored struct in place and returns a copy; the pixel array is shared
-            // between every copy.
+            // between every copy. Without an array the first call only reports the size.
+            if (cameraImage.pixel == null)
+            {
+                _helper.GetCameraImage(null, ref cameraImage.width, ref cameraImage.height, ref cameraImage.stride, ref cameraImage.pixelFormat);
+                cameraImage.pixel = new byte[cameraImage.stride * cameraImage.height];
+            }
             _helper.GetCameraImage(cameraImage.pixel, ref cameraImage.width, ref cameraImage.height, ref cameraImage.stride, ref cameraImage.pixelFormat);
             return cameraImage;
         }

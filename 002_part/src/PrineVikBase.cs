@@ -173,6 +173,7 @@ public class PrineVikBase : PrineVikEventBehaviour
                 yield return file;
                 if(!string.IsNullOrEmpty(file.error))
                 {
+                    file.Dispose();
 					if (Application.platform == RuntimePlatform.Android) {
 						image2ImageTarget.imageUrl = Application.streamingAssetsPath + "/" + marker.GetPath();
 					} else {
@@ -188,6 +189,7 @@ public class PrineVikBase : PrineVikEventBehaviour
                         image2ImageTarget.imagewidth = texture.width;
                         image2ImageTarget.imageheight = texture.height;
                         image2ImageTarget.imagedata = PrineVikUtils.Color32ArrayToByteArray(texture.GetPixels32());
+                        Destroy(texture);
                         image2ImageTarget.type = PrineVik.Image2ImageTarget.targetType.ImageType;
                         image2ImageTargetes.Add(image2ImageTarget);
                     }
@@ -199,6 +201,7 @@ public class PrineVikBase : PrineVikEventBehaviour
                     image2ImageTarget.binarySize = file.bytes.Length;
                     image2ImageTargetes.Add(image2ImageTarget);
                 }
+                file.Dispose();
             }
         }
 
@@ -206,12 +209,12 @@ public class PrineVikBase : PrineVikEventBehaviour
     }
 
     /// <summary>
-    /// Acts only on a change of state code, so toggling children and logging happen once per
-    /// transition. The last code is stored in every mode.
+    /// Acts only on a change of state code, and only with a markerless parent, so toggling children
+    /// and logging happen once per transition. The last code is stored in every mode.
     /// </summary>
     public void UpdateTracking(int stateCode)
     {
-        if (markerType == EMarkerType.Markerless && lastTrackingState != stateCode) {
+        if (markerType == EMarkerType.Markerless && markerlessParent && lastTrackingState != stateCode) {
             bool found = stateCode == 1;
              foreach (Transform child in markerlessParent.transform) {
                  child.gameObject.SetActive (found);

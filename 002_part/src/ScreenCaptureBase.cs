@@ -25,6 +25,7 @@ public class ScreenCaptureBase : MonoBehaviour
         screenshot.Apply();
         
         byte[] bytes = screenshot.EncodeToPNG();
+        DestroyImmediate(screenshot);
 
         string filePath = Path.Combine(Application.persistentDataPath, "PrineVik_Screenshot.png");
         Debug.Log("SaveScreenshot filePath = " + filePath);

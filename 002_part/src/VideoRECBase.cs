@@ -90,6 +90,11 @@ public class VideoRECBase : PrineVikEventBehaviour
 
     void OnApplicationQuit()
     {
+        // A running recording is stopped so the native side finishes its file.
+        if (isRecording)
+        {
+            _helper.StopVideoCapturing();
+        }
         isRecording = false;
         Destroy(shareTexture);
         shareTexture = null;

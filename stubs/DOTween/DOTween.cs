@@ -6,6 +6,7 @@ namespace DG.Tweening
 {
     public enum RotateMode
     {
+        Fast,
         FastBeyond360
     }
 
@@ -40,15 +41,23 @@ namespace DG.Tweening
         static TweenRunner runner;
 
         // FastBeyond360: from the current local euler angles by the whole difference, no shortest path.
+        // Fast: the shortest way, each angle turning by at most 180 degrees.
         public static void DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
+            Vector3 from = target.localEulerAngles;
+            if (mode == RotateMode.Fast)
+            {
+                endValue = from + new Vector3(Shortest(endValue.x - from.x), Shortest(endValue.y - from.y), Shortest(endValue.z - from.z));
+            }
             if (runner == null)
             {
                 tweens.Clear();
                 runner = new GameObject("[DOTween]").AddComponent<TweenRunner>();
             }
-            tweens.Add(new Tween { target = target, from = target.localEulerAngles, to = endValue, duration = duration });
+            tweens.Add(new Tween { target = target, from = from, to = endValue, duration = duration });
         }
+
+        static float Shortest(float angle) => Mathf.Repeat(angle + 180, 360) - 180;
 
         public static void DOKill(this Transform target)
         {

@@ -277,7 +277,7 @@ namespace UnityEngine
         public static string temporaryCachePath => Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "cache")).FullName;
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient http = new HttpClient();
         readonly string url;
@@ -338,6 +338,13 @@ namespace UnityEngine
                 error = e.Message;
             }
             done = true;
+        }
+
+        // Lets go of the downloaded data.
+        public void Dispose()
+        {
+            bytes = new byte[0];
+            bundle = null;
         }
     }
 
