@@ -226,6 +226,11 @@ public class Jobs : Scene
     {
         Start();
         Assert.Equal(1, Count("PrineVik-Plugin:match"));
+        // The debug-log callback outlives a garbage collection.
+        System.GC.Collect();
+        System.GC.WaitForPendingFinalizers();
+        AR.reset();
+        Assert.Equal(1, Count("PrineVik-Plugin:reset"));
         Start("card", RuntimePlatform.Android);
         Assert.Equal(1, Count("[Native]: camera 0 opened at 800x480"));
     }
