@@ -121,8 +121,8 @@ public class PrineVik
 	/// GetFunctionPointerForDelegate.
 	/// </summary>
 	[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
-	public delegate void MyDelegate(string str);
-	private static MyDelegate debugLogDelegate;
+	public delegate void DebugLogDelegate(string str);
+	private static DebugLogDelegate debugLogDelegate;
 
 	[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
 	public delegate void MatchingResultDelegate(int result);
@@ -133,7 +133,7 @@ public class PrineVik
 	/// </summary>
 	static void ShapeMatchingCallBack(int success)
 	{
-		if (success == (int)1)
+		if (success == 1)
 		{
 			Debug.Log("添加目标 识别成功");
 		}
@@ -228,7 +228,7 @@ public class PrineVik
                 // Only the editor path casts to PrineVikDefaultHelper, so the cast matches the
                 // helper chosen in the constructor for non-mobile platforms.
                 // Kept in a static field: the native side calls the pointer long after init returns.
-                debugLogDelegate = new MyDelegate(CallBackFunction);
+                debugLogDelegate = new DebugLogDelegate(CallBackFunction);
                 IntPtr delForPointer = Marshal.GetFunctionPointerForDelegate(debugLogDelegate);
                 ((PrineVikDefaultHelper)this.helper).SetDebugLog(delForPointer);
             }
@@ -256,7 +256,7 @@ public class PrineVik
             if (Application.isMobilePlatform) {
                 // On mobile, index 1 is treated as the front camera, and later it mirrors the
                 // camera and the models.
-                isFrontCamera = cameraIndex == (int) 1;
+                isFrontCamera = cameraIndex == 1;
             } else {
                 isFrontCamera = false;
             }
@@ -333,7 +333,7 @@ public class PrineVik
         {
             // The capture size is fixed at 800x480; the result only sets opened and does not stop
             // initialisation.
-            if (helper.OpenCamera(cameraIndex, 800, 480, (int)0)) {
+            if (helper.OpenCamera(cameraIndex, 800, 480, 0)) {
                 opened = 1;
             } else {
                 opened = 0;
@@ -455,22 +455,22 @@ public class PrineVik
             var height = externalTexture.height;
             // The native side writes a comma-separated list of matched target names into this
             // buffer; Trim() keeps zero bytes, so the unused tail is cut off after decoding.
-            var stringBuilder = new byte[1024];
+            var matchedNames = new byte[1024];
 
 
                 if (Application.isMobilePlatform) {
-                    helper.GetMatchResult(IntPtr.Zero, ref width, ref height, ref camMatIdx, vmMatrixData, stringBuilder , ref isMatched, matrixIndex);
+                    helper.GetMatchResult(IntPtr.Zero, ref width, ref height, ref camMatIdx, vmMatrixData, matchedNames , ref isMatched, matrixIndex);
                 } else {
                     // PC上运行iOS程序
                     Color32[] colors = new Color32[externalTexture.width * externalTexture.height];
                     GCHandle pixelsHandle = GCHandle.Alloc (colors, GCHandleType.Pinned);
-                    helper.GetMatchResult(pixelsHandle.AddrOfPinnedObject(), ref width, ref height, ref camMatIdx, vmMatrixData,stringBuilder, ref isMatched, matrixIndex);
+                    helper.GetMatchResult(pixelsHandle.AddrOfPinnedObject(), ref width, ref height, ref camMatIdx, vmMatrixData,matchedNames, ref isMatched, matrixIndex);
                     bgTexture1.SetPixels32(colors);
                     bgTexture1.Apply(false, false);
                     backGround.GetComponent<Renderer>().material.mainTexture = bgTexture1;
                     pixelsHandle.Free();
                 }
-            string resultString = Encoding.UTF8.GetString(stringBuilder).TrimEnd('\0');
+            string resultString = Encoding.UTF8.GetString(matchedNames).TrimEnd('\0');
             string[] splitStr = resultString.Split(',');
 
             // Index -1 means no camera pose this frame, so the background is hidden. The other
@@ -662,7 +662,7 @@ public class PrineVik
                 q.eulerAngles = new Vector3(-90, 0, 0);
                 mo = Matrix4x4.TRS(new Vector3(0.0f, 0f, 1f), q, new Vector3(1, 1, -1));
 
-                bool flag = false;
+                bool cameraAnchored = false;
                 Matrix4x4 cameraMatrix = Matrix4x4.identity;
                 foreach (KeyValuePair<string, MarkerMap> markerMap in mMarkers)
                 {
@@ -685,9 +685,9 @@ public class PrineVik
 
                                 // The first matched target anchors the camera; the other targets
                                 // are placed relative to it, using the inverse of the first pose.
-                                if (!flag)
+                                if (!cameraAnchored)
                                 {
-                                    flag = true;
+                                    cameraAnchored = true;
                                     Matrix4x4 mat = orientation * cw * temp * mo;
                                     cameraMatrix = mat;
                                     //相机矩阵反转
@@ -767,9 +767,9 @@ public class PrineVik
             // the unused part of the buffer.
             char[] splitStr = new char[1];
 
-            byte[] InfoData = new byte[1024];
-            byte[] InfoData2 = new byte[1204];
-            byte[] InfoData3 = new byte[1024];
+            byte[] urlBytes = new byte[1024];
+            byte[] nameBytes = new byte[1204];
+            byte[] metadataBytes = new byte[1024];
 
             int cloudtargetenable = 1;
             url = "";
@@ -777,14 +777,14 @@ public class PrineVik
             matadata = "";
 
 
-            helper.GetNewCloudTarget(ref cloudtargetenable, InfoData, InfoData2, InfoData3);
+            helper.GetNewCloudTarget(ref cloudtargetenable, urlBytes, nameBytes, metadataBytes);
             // Here 0 means a new cloud target is available; the strings are only filled in then,
             // and stay empty otherwise.
             if (cloudtargetenable == 0)
             {
-                url = Encoding.UTF8.GetString(InfoData);
-                name = Encoding.UTF8.GetString(InfoData2);
-                matadata = Encoding.UTF8.GetString(InfoData3);
+                url = Encoding.UTF8.GetString(urlBytes);
+                name = Encoding.UTF8.GetString(nameBytes);
+                matadata = Encoding.UTF8.GetString(metadataBytes);
 
                 string[] split1 = url.Split(splitStr);
                 string[] split2 = name.Split(splitStr);
