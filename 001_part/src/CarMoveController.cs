@@ -170,12 +170,12 @@ public class CarMoveController: MonoBehaviour, IDragHandler, IPointerDownHandler
     //滚动的角度就是根据前进的距离除以车轮的半径。
     private void wheelsMove(float dist){
         Debug.Log ("wheelsMove : " + dist);
-        // Roll in radians is distance over radius, and 57.29578 converts to degrees. For example,
-        // 0.1 / 0.35 gives about -16.4°.
+        // Roll in radians is distance over radius, and Mathf.Rad2Deg converts to degrees. For
+        // example, 0.1 / 0.35 gives about -16.4°.
         float move = -dist/wheelRadius;
         for (int i = 0; i < 4; i++) {
             Transform wt = this.wheels [i].GetComponent<Transform> ();
-            wt.Rotate (new Vector3 (0f, 0f, 57.29578f * move));//车轮一直滚动的速度跟汽车前进的速度是一致的。
+            wt.Rotate (new Vector3 (0f, 0f, Mathf.Rad2Deg * move));//车轮一直滚动的速度跟汽车前进的速度是一致的。
         }
     }
 
@@ -201,7 +201,7 @@ public class CarMoveController: MonoBehaviour, IDragHandler, IPointerDownHandler
         if (steeringAngle != 0f) {
             float steeringRadius = this.calcSteeringRadius (steeringAngle);
             Vector3 steeringCenter = this.calcSteeringCenter (steeringRadius);
-            ct.RotateAround(steeringCenter,Vector3.down,dist/(steeringRadius * ct.localScale.x)*57.29578f);//圆周公式
+            ct.RotateAround(steeringCenter,Vector3.down,dist/(steeringRadius * ct.localScale.x)*Mathf.Rad2Deg);//圆周公式
         } else {
             // Straight travel runs along the car's local x, which is the model's forward axis.
             ct.Translate (new Vector3 (dist, 0f, 0f),Space.Self);

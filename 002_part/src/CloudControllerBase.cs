@@ -117,17 +117,17 @@ public class CloudControllerBase : PrineVikEventBehaviour
         }
 
         //按长宽比例设置视频Plane尺寸
-        float die = (float)height / (float)width;
+        float ratio = (float)height / (float)width;
         // Sets the plane to the video's aspect ratio, with the longer side at 0.1. For 640x480,
-        // die = 0.75 and the scale is (0.1, 0.1, 0.075). For 480x640, die is about 1.333 and the
-        // scale is (0.075, 0.1, 0.1).
-        if (die <= 1.0f)
+        // ratio = 0.75 and the scale is (0.1, 0.1, 0.075). For 480x640, ratio is about 1.333 and
+        // the scale is (0.075, 0.1, 0.1).
+        if (ratio <= 1.0f)
         {
-            planeObj.transform.localScale = new Vector3(0.1f, 0.1f, die / 10);
+            planeObj.transform.localScale = new Vector3(0.1f, 0.1f, ratio / 10);
         }
         else
         {
-            planeObj.transform.localScale = new Vector3(1.0f / die / 10, 0.1f, 0.1f);
+            planeObj.transform.localScale = new Vector3(1.0f / ratio / 10, 0.1f, 0.1f);
         }
         //设置云识别视频播放控件
         IMarker marker = SetCloudVideoComponent(trackerObj, planeObj, markerName, splitedInfo[0]);
@@ -157,7 +157,7 @@ public class CloudControllerBase : PrineVikEventBehaviour
         videoPlayer.url = videoPath;
 
         //设置VideoPlayControl
-        VideoPlayBase VPSControl = videoPlayTarget.AddComponent<VideoPlayBase>();
+        videoPlayTarget.AddComponent<VideoPlayBase>();
 
         return imageTarget;
     }

@@ -18,7 +18,7 @@ public class ImageTargetBase : PrineVikEventBehaviour, IMarker
         // be seen in the editor.
         if (Application.isPlaying)
         {
-            MeshRenderer myMesh = (MeshRenderer)GetComponent<MeshRenderer>();
+            MeshRenderer myMesh = GetComponent<MeshRenderer>();
             if (myMesh != null)
             {
                 myMesh.enabled = false;
